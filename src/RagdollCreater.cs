@@ -1,0 +1,57 @@
+using UnityEngine;
+
+public class RagdollCreater : MonoBehaviour
+{
+    [SerializeField] private Transform parrent;
+    [SerializeField] private Transform child;
+    private const float radiusCoefficient = 0.2f;
+
+
+    /// <summary>
+    /// Editor helper: fits a capsule from parrent toward child along the longest local axis and
+    /// ensures a rigidbody.
+    /// </summary>
+    [ContextMenu("Connect Capsule Method")]
+    void ConnectCapsule()
+    {
+        if (parrent != null && child != null)
+        {
+            CapsuleCollider cc = null;
+            cc = parrent.GetComponent<CapsuleCollider>();
+            if (cc == null)
+            {
+                cc = parrent.gameObject.AddComponent<CapsuleCollider>();
+            }
+            Vector3 size = parrent.InverseTransformPoint(child.position);
+            Debug.Log("ConnectCapsule " + size);
+
+            // Only the largest positive component is used; a child lying along a negative axis
+            // gives a wrong direction or a non-positive height.
+            float max = Mathf.Max(size.x, size.y, size.z);
+            
+            for (int i = 0; i < 3; i++)
+            {
+                if (max == size[i])
+                {
+                    cc.direction = i;
+                    cc.height = size[i];
+                    // Radius is 20% of the length, for example a 0.5 bone gets a 0.1 radius.
+                    cc.radius = cc.height*radiusCoefficient;
+                    Vector3 vec = new Vector3(0, 0, 0);
+                    // Centers the capsule halfway to the child, so it spans from the parent joint
+                    // to the child joint.
+                    vec[i] = cc.height / 2;
+                    cc.center = vec;
+                    break;
+                }
+            }
+
+            Rigidbody rb = null;
+            rb = parrent.GetComponent<Rigidbody>();
+            if (rb == null)
+            {
+                rb = parrent.gameObject.AddComponent<Rigidbody>();
+            }
+        }
+    }
+}
