@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Game.Enemy;
 using PetSystem;
 using UnityEngine;
-using static Game.Character.CharacterController;
+using Game.Character.CharacterController;
 
 /// <summary>
 /// Physics copy of a model: Replace copies the model's pose onto it and turns it limp, and after a

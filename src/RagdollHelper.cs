@@ -3,7 +3,7 @@ using SpawnSystem;
 using UnityEngine;
 using PetSystem;
 using System.Collections;
-using static Game.Character.CharacterController;
+using Game.Character.CharacterController;
 
 public class RagdollHelper : MonoBehaviour
 {

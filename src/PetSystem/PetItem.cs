@@ -54,6 +54,11 @@ namespace PetSystem
                 // Stored under a key built from the Unity instance id, so the flag belongs to this
                 // object instance rather than to the shop item ID.
                 BaseProfile.StoreValue(value, "PetItemActivate" + id);
+                if (!_acivatePetItemID.Contains(id))
+                {
+                    _acivatePetItemID.Add(id);
+                    BaseProfile.StoreArray(_acivatePetItemID.ToArray(), "_acivatePetItemID");
+                }
             }
         }
         public static void ClearActivated()
