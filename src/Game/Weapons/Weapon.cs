@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Game.Weapons
+{
+    public class Weapon : MonoBehaviour
+    {
+    }
+}
