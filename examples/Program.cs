@@ -33,35 +33,27 @@ public static class Program
         Print("pet follows the player, " + Distance(pet, scene.Player.transform) + " m away");
 
         scene.Player.OnHit(DamageType.MeleeHit, scene.Enemy, 5, Vector3.zero, Vector3.zero);
-        StepUntil(() => scene.Enemy.Health.Current < scene.Enemy.Health.Max, 500);
+        scene.StepUntil(() => scene.Enemy.Health.Current < scene.Enemy.Health.Max, 500);
         scene.Enemy.OnHit(DamageType.Bullet, scene.Player, 200, Vector3.zero, Vector3.zero);
         Print("enemy dead: " + scene.Enemy.IsDead);
 
         scene.Player.GetInOutVehicle(scene.Vehicle, true);
         Print("player gets into the car");
-        StepUntil(() => pet.transform.parent == scene.Seat.transform && !pet.animatorController.enabled, 1000);
+        scene.StepUntil(() => pet.transform.parent == scene.Seat.transform && !pet.animatorController.enabled, 1000);
         Print("pet rides in the seat: " + (scene.Seat.Guest != null));
         scene.Player.GetInOutVehicle(scene.Vehicle, false);
         Print("player gets out of the car");
-        StepUntil(() => pet.transform.parent == null && pet.navigateAgent.enabled, 1000);
+        scene.StepUntil(() => pet.transform.parent == null && pet.navigateAgent.enabled, 1000);
         Print("pet is out, " + Distance(pet, scene.Seat.ExitPosition) + " m from the exit");
 
         PetScene.Collide(pet, scene.Vehicle.GetComponent<Collider>(), new Vector3(0, 0, 20), Vector3.forward);
         Print("a car hits the pet: health " + pet.hitEntity.Health.Current);
-        StepUntil(() => pet.gameObject.activeSelf, 1000);
+        scene.StepUntil(() => pet.gameObject.activeSelf, 1000);
         Print("pet got up");
 
         pet.hitEntity.OnHit(DamageType.Bullet, scene.Enemy, 1000, Vector3.zero, Vector3.zero);
-        StepUntil(() => !scene.Manager.PetIsDead && pet.gameObject.activeSelf, 2000);
+        scene.StepUntil(() => !scene.Manager.PetIsDead && pet.gameObject.activeSelf, 2000);
         Print("pet revived with health " + pet.hitEntity.Health.Current);
-    }
-
-    private static void StepUntil(System.Func<bool> done, int frames)
-    {
-        for (int i = 0; i < frames && !done(); i++)
-        {
-            scene.Step();
-        }
     }
 
     private static float Distance(PetEntity pet, Transform to)
