@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Animator: it only holds parameters (no clip plays). The string
 // overloads go through StringToHash (FNV-1a here), so both forms reach the same parameter; a
-// trigger is a bool parameter (SetTrigger sets it, ResetTrigger clears it, GetBool reads it).
+// trigger is a bool parameter (SetTrigger sets it, GetBool reads it).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,7 +32,5 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => SetBool(name, true);
         public void SetTrigger(int id) => SetBool(id, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
-        public void ResetTrigger(int id) => SetBool(id, false);
     }
 }

@@ -97,6 +97,8 @@ namespace PetSystem
                         DamageDealerSupporter.SubscribeToAttack(_owner, OwnerAttack);
                     }
                 }
+
+                _owner = value;
             }
         }
 

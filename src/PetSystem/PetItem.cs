@@ -54,6 +54,7 @@ namespace PetSystem
                 // Stored under a key built from the Unity instance id, so the flag belongs to this
                 // object instance rather than to the shop item ID.
                 BaseProfile.StoreValue(value, "PetItemActivate" + id);
+                _acivatePetItemID = new List<int>(BaseProfile.ResolveArray<int>("_acivatePetItemID") ?? new int[0]);
                 if (!_acivatePetItemID.Contains(id))
                 {
                     _acivatePetItemID.Add(id);

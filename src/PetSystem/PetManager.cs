@@ -297,14 +297,21 @@ namespace PetSystem
 			{
 				// When the player revives, a dead pet comes back at once and is moved back beside
 				// the player.
-				if (CurrentPet.hitEntity.IsDead) 
-				{
-					CurrentPet.Relive();
-				}
-
 				Vector2 position = Random.insideUnitCircle * 1.5f;
 
 				Vector3 pos = player.transform.position + new Vector3 (position.x, 0, position.y);
+
+				if (CurrentPet.hitEntity.IsDead) 
+				{
+					// The pet gets up where its ragdoll lies, so the ragdoll is moved there first.
+					Ragdoll ragdoll = CurrentPet.GetComponent<RagdollHelper> ().CurrentRagdoll;
+					if (ragdoll != null) 
+					{
+						ragdoll.transform.position = pos;
+					}
+
+					CurrentPet.Relive();
+				}
 
 				CurrentPet.navigateAgent.Warp (pos);
 			}

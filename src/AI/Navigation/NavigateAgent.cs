@@ -15,7 +15,7 @@ namespace AI.Navigation
         [SerializeField]
         private float _maxSpeed = 6;
         [SerializeField]
-        private float _angularSpeed = 360;
+        private float _angularSpeed = 120;
         [SerializeField]
         private float _runDistance = 5;
 
