@@ -3,8 +3,8 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// Typed values and arrays kept in PlayerPrefs. bool, int and float go in as PlayerPrefs ints and
-/// floats (bool as 0 or 1), anything else as an invariant-culture string. An array is its length
+/// Typed values and arrays kept in PlayerPrefs. bool and int go in as PlayerPrefs ints (bool as 0
+/// or 1), anything else as an invariant-culture string. An array is its length
 /// under key + ".Length" and each element under key + "." + index.
 /// </summary>
 public static class BaseProfile
@@ -30,11 +30,6 @@ public static class BaseProfile
         if (typeof(T) == typeof(int))
         {
             return (T)(object)PlayerPrefs.GetInt(key);
-        }
-
-        if (typeof(T) == typeof(float))
-        {
-            return (T)(object)PlayerPrefs.GetFloat(key);
         }
 
         return (T)Convert.ChangeType(PlayerPrefs.GetString(key), typeof(T), CultureInfo.InvariantCulture);
@@ -95,10 +90,6 @@ public static class BaseProfile
         else if (obj is int)
         {
             PlayerPrefs.SetInt(key, (int)obj);
-        }
-        else if (obj is float)
-        {
-            PlayerPrefs.SetFloat(key, (float)obj);
         }
         else
         {
