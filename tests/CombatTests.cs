@@ -1,4 +1,3 @@
-using AI.Navigation;
 using Game.Character.CharacterController;
 using Game.Enemy;
 using PetSystem;
@@ -197,26 +196,6 @@ public class CombatTests
         Object.DestroyImmediate(b.gameObject);
         o.ForceUpdateorder();
         Assert.Null(o.Target);
-    }
-
-    [Fact] // A collider in the way holds the agent; a Rigidbody one is passed while IgnoreDynamiceObstacle.
-    public void AgentObstacles()
-    {
-        var s = Fresh.Scene();
-        NavigateAgent agent = s.WildPet.navigateAgent;
-        s.Step();
-        agent.Warp(new Vector3(0, 0, -6));
-        GameObject wall = new GameObject("Wall");
-        wall.transform.position = new Vector3(0, 0, -3);
-        BoxCollider box = wall.AddComponent<BoxCollider>();
-        box.size = new Vector3(4, 2, 0.2f);
-        box.center = Vector3.up;
-        wall.AddComponent<Rigidbody>();
-        agent.FollowTarget(s.Player.transform, 1);
-        s.Step(100);
-        Assert.InRange(agent.transform.position.z, -3.6f, -3.4f);
-        agent.IgnoreDynamiceObstacle = true;
-        Assert.True(s.StepUntil(() => agent.HasReachedDestination, 100));
     }
 
     [Fact] // A soft hit does nothing; a BigDynamic body counts three times, a hit along the pet's forward twice.

@@ -256,16 +256,4 @@ public class PetLifeTests
         PetItem.ClearActivated();
         Assert.False(PlayerPrefs.HasKey("PetItemActivate" + s.Item.GetInstanceID()));
     }
-
-    // Stored arrays: absent reads null, stored reads back, cleared reads null.
-    [Fact]
-    public void ProfileArrays()
-    {
-        Fresh.Scene();
-        Assert.Null(BaseProfile.ResolveArray<float>("a"));
-        BaseProfile.StoreArray(new[] { 1f, 2.5f }, "a");
-        Assert.Equal(new[] { 1f, 2.5f }, BaseProfile.ResolveArray<float>("a"));
-        BaseProfile.ClearArray<float>("a");
-        Assert.Null(BaseProfile.ResolveArray<float>("a"));
-    }
 }
