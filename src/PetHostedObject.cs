@@ -157,6 +157,7 @@ public class PetHostedObject : HostedObject
             }
             else
             {
+                petEntity.hitEntity.IsAggression = true;
                 // In deep water the walk-out sequence is skipped: the pet is placed on the navmesh
                 // at the seat's exit point and released at once.
                 if (vehicle.DeepInWater)

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Game.Character.CharacterController;
 using PetSystem;
 using PlacementSystem.Instances;
 using UnityEngine;
@@ -29,7 +30,7 @@ public class RideTests
         return Vector3.Angle(f, d);
     }
 
-    // Job 8: walks to the enter point, jumps into the seat in its pose, turns to the exit, jumps out, follows.
+    // Job 8: walks to the enter point, jumps into the seat in its pose, turns to the exit, jumps out, follows and defends again.
     [Fact]
     public void PetRidesInTheSeatAndGetsOut()
     {
@@ -68,6 +69,8 @@ public class RideTests
         float far = Vector3.Distance(pet.transform.position, s.Player.transform.position);
         s.Step(50);
         Assert.True(Vector3.Distance(pet.transform.position, s.Player.transform.position) < far - 1);
+        s.Player.OnHit(DamageType.MeleeHit, s.Enemy, 1, Vector3.zero, Vector3.zero);
+        Assert.Same(s.Enemy, pet.hitEntity.AggresionTarget);
     }
 
     // Placed at once: a seat with no enter point on the way in; deep water on the way out.
