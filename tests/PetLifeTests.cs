@@ -213,6 +213,7 @@ public class PetLifeTests
         Assert.Equal("GoldenFur", Fur(pet.petSkinHelper));
         s.Item.Unequip();
         Assert.True(off == 1 && !Flag(s.Item) && PetSkinManager.ActiveSkins.Count == 0);
+        Assert.Equal("Fur", Fur(pet.petSkinHelper));
         GameObject preview = s.Item.GetPreviewObject();
         Assert.NotSame(s.PetPrefab.petSkinHelper.gameObject, preview);
         Assert.Equal("GoldenFur", Fur(preview.transform));

@@ -22,6 +22,7 @@ namespace PetSystem
         }
 
         private readonly Dictionary<Transform, BonePose> defaultPose = new Dictionary<Transform, BonePose>();
+        private Skin[] plainSkins;
 
         public Transform Metaring
         {
@@ -30,6 +31,15 @@ namespace PetSystem
 
         public void PutOn(IList<Skin> skins)
         {
+            // The look each module had before any skin was put on comes back where no skin of its
+            // type is in the list.
+            plainSkins = plainSkins ?? System.Array.ConvertAll(_modules, module => new Skin { mesh = module.renderer.sharedMesh, materials = module.renderer.sharedMaterials });
+            for (int i = 0; i < _modules.Length; i++)
+            {
+                _modules[i].renderer.sharedMesh = plainSkins[i].mesh;
+                _modules[i].renderer.sharedMaterials = plainSkins[i].materials;
+            }
+
             foreach (Skin skin in skins)
             {
                 foreach (SkinModule module in _modules)
