@@ -9,7 +9,7 @@ using Xunit;
 
 public class PetLifeTests
 {
-    private static bool Flag(PetItem item) => BaseProfile.ResolveValue("PetItemActivate" + item.GetInstanceID(), false);
+    private static bool Flag(PetItem item) => BaseProfile.ResolveValue("PetItemActivate" + item.ID, false);
 
     private static string Fur(Component c) => c.transform.Find("Body").GetComponent<SkinnedMeshRenderer>().sharedMesh.name;
 
@@ -31,6 +31,7 @@ public class PetLifeTests
         Tame(s);
         BaseProfile.StoreValue(2, "PetHealth");
         EngineLoop.Clear();
+        new GameObject("Loaded first");
         s = new PetScene();
         PetEntity pet = s.Manager.CurrentPet;
         Assert.True(pet != null && pet != s.WildPet && pet.gameObject.activeSelf);
@@ -50,12 +51,12 @@ public class PetLifeTests
         Assert.Null(s.Manager.CurrentPet);
     }
 
-    // A saved id that matches no pet's prefab spawns nothing.
+    // A saved name that matches no pet's prefab spawns nothing.
     [Fact]
     public void UnknownSavedIdSpawnsNoPet()
     {
         Fresh.Scene();
-        PlayerPrefs.SetInt("currentStats", 12345);
+        PlayerPrefs.SetString("currentStats", "Cat");
         EngineLoop.Clear();
         Assert.Null(new PetScene().Manager.CurrentPet);
     }
@@ -74,7 +75,7 @@ public class PetLifeTests
         PetManager.PlayerTamePet -= onTame;
         Assert.Equal(1, tamed);
         Assert.Same(pet, s.Manager.CurrentPet);
-        Assert.Equal(s.PetPrefab.gameObject.GetInstanceID(), PlayerPrefs.GetInt("currentStats"));
+        Assert.Equal("Pet", PlayerPrefs.GetString("currentStats"));
         Assert.Equal(80, pet.hitEntity.Health.Max);
         Assert.Equal(15, pet.hitEntity.Damage);
         Assert.Equal("GoldenFur", Fur(pet.petSkinHelper));
@@ -205,6 +206,7 @@ public class PetLifeTests
         ShopManager.BoughtItemsCoins[1] = 1;
         PetEntity pet = Tame(s);
         PetItem other = Object.Instantiate(s.Item);
+        PetScene.Set(other, "id", 2);
         int on = 0, off = 0;
         s.Item.OnEquipEvent += i => on++;
         s.Item.OnUnequipEvent += i => off++;
@@ -220,7 +222,7 @@ public class PetLifeTests
         Assert.Equal("Fur", Fur(s.PetPrefab.petSkinHelper));
         other.Equip();
         PetItem.ClearActivated();
-        Assert.False(PlayerPrefs.HasKey("PetItemActivate" + s.Item.GetInstanceID()) || Flag(other));
+        Assert.False(PlayerPrefs.HasKey("PetItemActivate" + s.Item.ID) || Flag(other));
         typeof(PetItem).GetMethod("Reset", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(s.Item, null);
         Assert.Equal(ItemsTypes.Pet, s.Item.Type);
         Assert.Equal(PreviewCameraPositions.Pet, s.Item.PreviewVariables.CameraPosition);
@@ -240,6 +242,7 @@ public class PetLifeTests
         Assert.Empty(PetSkinManager.ActiveSkins);
         ShopVariables.gemPrice = true;
         EngineLoop.Clear();
+        new GameObject("Loaded first");
         s = new PetScene();
         Assert.True(s.Item.IsActivate);
         Assert.Equal("GoldenFur", PetSkinManager.ActiveSkins[0].mesh.name);
@@ -255,6 +258,6 @@ public class PetLifeTests
         Assert.Null(BaseProfile.ResolveArray<int>("_acivatePetItemID"));
         s.Item.Equip();
         PetItem.ClearActivated();
-        Assert.False(PlayerPrefs.HasKey("PetItemActivate" + s.Item.GetInstanceID()));
+        Assert.False(PlayerPrefs.HasKey("PetItemActivate" + s.Item.ID));
     }
 }

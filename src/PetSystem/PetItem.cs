@@ -50,9 +50,9 @@ namespace PetSystem
             protected set
             {
                 _isAcivate = value;
-                int id = GetInstanceID();
-                // Stored under a key built from the Unity instance id, so the flag belongs to this
-                // object instance rather than to the shop item ID.
+                int id = ID;
+                // Stored under a key built from the shop item ID, which stays the same from one run
+                // to the next, unlike the Unity instance id.
                 BaseProfile.StoreValue(value, "PetItemActivate" + id);
                 _acivatePetItemID = new List<int>(BaseProfile.ResolveArray<int>("_acivatePetItemID") ?? new int[0]);
                 if (!_acivatePetItemID.Contains(id))
@@ -109,7 +109,7 @@ namespace PetSystem
             Dictionary<int, int> buyitems = ShopVariables.gemPrice ? ShopManager.BoughtItemsGems : ShopManager.BoughtItemsCoins;
             if (buyitems != null && buyitems.ContainsKey(ID))
             {
-                _isAcivate = BaseProfile.ResolveValue<bool>("PetItemActivate" + GetInstanceID(), false);
+                _isAcivate = BaseProfile.ResolveValue<bool>("PetItemActivate" + ID, false);
             }
             else
             {

@@ -238,15 +238,15 @@ namespace PetSystem
 			Debug.LogWarning ("Will Load currentStats");
 			if (PlayerPrefs.HasKey (saveKey)) 
 			{
-				int id = PlayerPrefs.GetInt (saveKey);
+				string id = PlayerPrefs.GetString (saveKey);
 				
 				Debug.LogWarning ("Load Pet " + id);
 				
 				foreach (var item in allPetStats) 
 				{
-					// The saved value is a prefab instance id, so it is matched against each
-					// entry's prefab id rather than used as a list index.
-					if (item.Prefab.GetInstanceID () == id) 
+					// The saved value is a prefab name, which stays the same from one run to the
+					// next, so it is matched against each entry's prefab name.
+					if (item.Prefab.name == id) 
 					{
 						pleyerPetStats.Copy (item);
 						
@@ -322,9 +322,9 @@ namespace PetSystem
 		{
 			if (CurrentPet != null) 
 			{
-				Debug.LogWarning ("Save Pet " + CurrentPet.Stats.Prefab.GetInstanceID());
+				Debug.LogWarning ("Save Pet " + CurrentPet.Stats.Prefab.name);
 				
-				PlayerPrefs.SetInt (saveKey, CurrentPet.Stats.Prefab.GetInstanceID ());
+				PlayerPrefs.SetString (saveKey, CurrentPet.Stats.Prefab.name);
 				// Flushes the id to disk so the tamed pet survives a restart.
 				PlayerPrefs.Save ();
 			}
