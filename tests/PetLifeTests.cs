@@ -28,7 +28,7 @@ public class PetLifeTests
     {
         var s = Fresh.Scene();
         Assert.Null(s.Manager.CurrentPet);
-        Tame(s);
+        PetEntity first = Tame(s);
         BaseProfile.StoreValue(2, "PetHealth");
         EngineLoop.Clear();
         new GameObject("Loaded first");
@@ -45,6 +45,8 @@ public class PetLifeTests
         s.Player.transform.position = new Vector3(0, 0, 6);
         s.Step(150);
         Assert.True(Vector3.Distance(pet.transform.position, s.Player.transform.position) < 2);
+        s.Item.Equip();
+        Assert.Equal("Fur", Fur(first.petSkinHelper));
         PetManager.Clear();
         EngineLoop.Clear();
         s = new PetScene();
@@ -83,6 +85,7 @@ public class PetLifeTests
         s.Step(150);
         Assert.True(Vector3.Distance(pet.transform.position, s.Player.transform.position) < 2);
         pet.Owner = null;
+        Assert.True(s.Manager.CurrentPet == null && !PlayerPrefs.HasKey("currentStats"));
         Assert.Equal(Faction.Dog, pet.hitEntity.Faction);
         pet.transform.position = new Vector3(0, 0, -40);
         s.Step(20);
@@ -112,7 +115,7 @@ public class PetLifeTests
         Assert.Equal(0, hit.Defence.Apply(DamageType.Explosion, 100));
     }
 
-    // A newly tamed pet takes over: stats and death no longer reach the former one.
+    // A newly tamed pet takes over: stats and death no longer reach the former one; pets that leave the player are let go.
     [Fact]
     public void FormerPetIsDetached()
     {
@@ -128,6 +131,14 @@ public class PetLifeTests
         Assert.Equal(-1, s.Manager.TimeToResurrection);
         Kill(second.hitEntity);
         Assert.Equal(30, s.Manager.TimeToResurrection);
+        int tamed = 0;
+        System.Action onTame = () => tamed++;
+        PetManager.PlayerTamePet += onTame;
+        first.Owner = null;
+        second.Owner = null;
+        PetManager.PlayerTamePet -= onTame;
+        s.Item.Equip();
+        Assert.True(tamed == 0 && s.Manager.CurrentPet == null);
     }
 
     // Upgrades add level times step to the stat each option names.

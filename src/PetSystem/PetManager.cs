@@ -119,6 +119,18 @@ namespace PetSystem
 					owned = CurrentPet;
 					CurrentPet = entity;
 				}
+				else if (CurrentPet != entity) 
+				{
+					// A former pet of the player leaving changes nothing here.
+					return;
+				}
+				else 
+				{
+					// The player's pet leaves: it is no longer the current pet and its death no
+					// longer counts.
+					CurrentPet = null;
+					entity.hitEntity.DiedEvent -= PetDead;
+				}
 				
 				Save ();
 				
@@ -133,8 +145,11 @@ namespace PetSystem
 
 					PetPutOn ();
 
+					// Removed first, so a second tamed pet does not add them twice.
+					PetSkinManager.OnChangeActiveSkins -= PetPutOn;
 					PetSkinManager.OnChangeActiveSkins += PetPutOn;
 
+					PlayerDieManager.Instance.PlayerResurrectEvent -= ResurrectOwnerHandler;
 					PlayerDieManager.Instance.PlayerResurrectEvent += ResurrectOwnerHandler;
 
 					if (PlayerTamePet != null) 
@@ -197,13 +212,20 @@ namespace PetSystem
 		//Unsubscribe 
 		private void OnDestroy()
 		{
-			// The static event outlives this object, so only the registered instance removes its
-			// handler.
+			// The static events outlive this object, so only the registered instance removes its
+			// handlers.
 			if (_instance == this) 
 			{
 				_instance = null;
 
 				PetEntity.OnSwitchOnwer -= SwitchOwner;		
+
+				PetSkinManager.OnChangeActiveSkins -= PetPutOn;
+
+				if (PlayerDieManager.Instance != null) 
+				{
+					PlayerDieManager.Instance.PlayerResurrectEvent -= ResurrectOwnerHandler;
+				}
 			}
 		}
 
