@@ -123,7 +123,7 @@ public class CombatTests
         Assert.True(ragdoll.GetComponent<Animator>().GetBool("RightUp"));
     }
 
-    [Fact] // Strikes back when ownerless, not at itself nor outside the layer mask; owned: limb resolves to its entity, the owner's victim is taken, none with aggression off.
+    [Fact] // Strikes back when ownerless, not at itself nor outside the layer mask; owned (while disabled): limb resolves to its entity, the owner's victim is taken, none with aggression off.
     public void TargetChoice()
     {
         var s = Fresh.Scene();
@@ -137,7 +137,9 @@ public class CombatTests
         Assert.Equal(s.Enemy, h.AggresionTarget);
 
         h.AggresionTarget = null;
+        h.enabled = false;
         s.WildPet.Owner = s.Player;
+        h.enabled = true;
         HitEntity foe = Foe(new Vector3(0, 0, 4));
         BodyPartDamageReciever limb = new GameObject("Limb").AddComponent<BodyPartDamageReciever>();
         limb.RerouteEntity = foe;
@@ -198,7 +200,7 @@ public class CombatTests
         Assert.Null(o.Target);
     }
 
-    [Fact] // A soft hit does nothing; a BigDynamic body counts three times, a hit along the pet's forward twice.
+    [Fact] // A soft hit does nothing; a BigDynamic body counts three times, a hit along the pet's forward twice, against the normal as much.
     public void CollisionForce()
     {
         var s = Fresh.Scene();
@@ -210,9 +212,11 @@ public class CombatTests
         Assert.True(pet.gameObject.activeSelf);
         PetScene.Collide(pet, car, new Vector3(0, 0, 6), Vector3.forward);
         Assert.Equal(88, pet.hitEntity.Health.Current, 3);
+        PetScene.Collide(pet, car, new Vector3(0, 0, 6), -Vector3.forward);
+        Assert.Equal(76, pet.hitEntity.Health.Current, 3);
         car.gameObject.layer = LayerMask.NameToLayer("BigDynamic");
         Assert.True(car.gameObject.layer > 0);
         PetScene.Collide(pet, car, new Vector3(-4, 0, 0), -Vector3.right);
-        Assert.Equal(76, pet.hitEntity.Health.Current, 3);
+        Assert.Equal(64, pet.hitEntity.Health.Current, 3);
     }
 }

@@ -279,9 +279,8 @@ namespace PetSystem
                     {
                         if (navigateAgent.enabled)
                         {
-                            // Following the owner again here passes no radius, unlike the owner
-                            // setter.
-                            navigateAgent.FollowTarget(_owner.transform);
+                            // Following the owner again keeps the owner setter's spacing.
+                            navigateAgent.FollowTarget(_owner.transform, ColliderUtility.GetMaxColliderRadius(_owner) + PetRadius);
                         }
                     }
                 }

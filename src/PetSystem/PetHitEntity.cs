@@ -373,7 +373,7 @@ namespace PetSystem
 
                     // The raycast is repeated at most once per frame; other checks in that frame
                     // reuse the last hit.
-                    if (Time.time - raycastTime > Time.deltaTime)
+                    if (Time.time > raycastTime)
                     {
                         Physics.Raycast(attackray, out attackHit, _attackDistance, attackLayerMask, QueryTriggerInteraction.Ignore);
                         raycastTime = Time.time;
@@ -441,7 +441,7 @@ namespace PetSystem
             }
 
             // Hard impacts hurt the pet itself, with the pet recorded as the damager.
-            OnHit(Game.Character.CharacterController.DamageType.Collision, this, force * OnCollisionDamageCounter, collision.contacts[0].point, collision.contacts[0].normal.normalized);
+            OnHit(Game.Character.CharacterController.DamageType.Collision, this, Mathf.Abs(force) * OnCollisionDamageCounter, collision.contacts[0].point, collision.contacts[0].normal.normalized);
             ragdollHelper.CollisionProcessing(collision);
         }
 
