@@ -253,8 +253,10 @@ public class Ragdoll : MonoBehaviour
             InvCopyTransformParam(pair);
         }
 
-        // Deactivating stops this object's coroutines, so the wake-up coroutine ends here.
+        // Deactivating stops this object's coroutines, so the wake-up coroutine ends here and its
+        // handle is cleared for the next Replace.
         gameObject.SetActive(false);
+        WakeUpCoroutine = null;
         Model.gameObject.SetActive(true);
 
         ReplaceStatus = false;

@@ -25,22 +25,22 @@ public class RagdollCreater : MonoBehaviour
             Vector3 size = parrent.InverseTransformPoint(child.position);
             Debug.Log("ConnectCapsule " + size);
 
-            // Only the largest positive component is used; a child lying along a negative axis
-            // gives a wrong direction or a non-positive height.
-            float max = Mathf.Max(size.x, size.y, size.z);
+            // The axis is the one the child lies farthest along, either way, e.g. a leg pointing
+            // down; the height is that distance.
+            float max = Mathf.Max(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z));
             
             for (int i = 0; i < 3; i++)
             {
-                if (max == size[i])
+                if (max == Mathf.Abs(size[i]))
                 {
                     cc.direction = i;
-                    cc.height = size[i];
+                    cc.height = max;
                     // Radius is 20% of the length, for example a 0.5 bone gets a 0.1 radius.
                     cc.radius = cc.height*radiusCoefficient;
                     Vector3 vec = new Vector3(0, 0, 0);
                     // Centers the capsule halfway to the child, so it spans from the parent joint
                     // to the child joint.
-                    vec[i] = cc.height / 2;
+                    vec[i] = size[i] / 2;
                     cc.center = vec;
                     break;
                 }

@@ -110,7 +110,15 @@ public class RagdollHelper : MonoBehaviour
             }
             catch
             {
-                return;
+                // The character is shown again, the ragdoll goes back to the pool, and the caller
+                // hears of the failure.
+                if (_currentRagdoll != null)
+                {
+                    PoolManager.Instance.ReturnToPool(_currentRagdoll);
+                    _currentRagdoll = null;
+                }
+                gameObject.SetActive(true);
+                throw;
             }
         }
         // Raised on every call, including when a ragdoll is already active.

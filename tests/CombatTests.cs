@@ -91,7 +91,7 @@ public class CombatTests
         Assert.False(Anim(pet).GetBool("Attack"));
     }
 
-    [Fact] // Job 7: a hard hit hurts and ragdolls the pet; limb damage reaches it; it gets up after the wake-up time where the model lies, with the pose back.
+    [Fact] // Job 7: a hard hit hurts and ragdolls the pet; limb damage reaches it; it gets up after the wake-up time where the model lies, with the pose back, also after an early ReturnModel; a failed knockdown leaves it up.
     public void KnockdownAndGetUp()
     {
         var s = Fresh.Scene();
@@ -116,11 +116,18 @@ public class CombatTests
         Assert.Equal(-2, pet.transform.position.z, 3);
         Assert.True(Quaternion.Angle(pose, pet.petSkinHelper.transform.Find("Root").Find("Spine").localRotation) < 0.1f);
 
+        RagdollHelper helper = pet.GetComponent<RagdollHelper>();
         PetScene.Collide(pet, s.Vehicle.GetComponent<Collider>(), new Vector3(-20, 0, 0), -Vector3.right);
-        ragdoll = pet.GetComponent<RagdollHelper>().CurrentRagdoll;
+        helper.CurrentRagdoll.ReturnModel();
+        PetScene.Collide(pet, s.Vehicle.GetComponent<Collider>(), new Vector3(-20, 0, 0), -Vector3.right);
+        ragdoll = helper.CurrentRagdoll;
         ragdoll.RootBone.rotation = Quaternion.Euler(0, 0, -30) * ragdoll.RootBone.rotation;
         Assert.True(s.StepUntil(() => pet.gameObject.activeSelf, 400));
         Assert.True(ragdoll.GetComponent<Animator>().GetBool("RightUp"));
+
+        helper.Model = null;
+        Assert.ThrowsAny<System.Exception>(() => helper.Raplace(DamageType.Collision));
+        Assert.True(pet.gameObject.activeSelf && helper.CurrentRagdoll == null);
     }
 
     [Fact] // Strikes back when ownerless, not at itself nor outside the layer mask; owned (while disabled): limb resolves to its entity, the owner's victim is taken, none with aggression off.

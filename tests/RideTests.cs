@@ -195,7 +195,7 @@ public class RideTests
         Assert.True(b != null && b.activeSelf);
     }
 
-    // Job 10: the context-menu method fits a capsule along the parent's longest local axis and adds a rigidbody.
+    // Job 10: the context-menu method fits a capsule along the parent's longest local axis, either way, and adds a rigidbody.
     [Fact]
     public void ConnectCapsuleFitsCapsuleToChild()
     {
@@ -217,5 +217,9 @@ public class RideTests
         Assert.Equal(0.1f, capsule.radius, 4);
         Assert.True(capsule.center == new Vector3(0, 0, 0.25f));
         Assert.Single(parent.GetComponentsInChildren<Rigidbody>());
+        child.transform.localPosition = new Vector3(0.1f, -0.6f, 0.2f);
+        menu.Invoke(tool, null);
+        Assert.True(capsule.direction == 1 && capsule.center == new Vector3(0, -0.3f, 0));
+        Assert.Equal(0.6f, capsule.height, 4);
     }
 }
