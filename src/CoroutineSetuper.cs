@@ -62,7 +62,7 @@ public class CoroutineSetuper
     public void Reset()
     {
         enumerator = null;
-        coroutine = null;
+        StopRunning();
     }
 
     private void StopRunning()

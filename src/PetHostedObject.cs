@@ -158,9 +158,18 @@ public class PetHostedObject : HostedObject
             else
             {
                 petEntity.hitEntity.IsAggression = true;
+                if (ComeToEnterPositionEnumerator != null)
+                {
+                    // A walk to the seat still under way is stopped, and the pet follows its owner
+                    // again.
+                    ComeToEnterPositionCoroutineSetuper.Reset();
+                    RemoveObstacle();
+                    petEntity.navigateAgent.IgnoreDynamiceObstacle = false;
+                    petEntity.navigateAgent.FollowTarget(petEntity.Owner.transform, ColliderUtility.GetMaxColliderRadius(petEntity.Owner));
+                }
                 // In deep water the walk-out sequence is skipped: the pet is placed on the navmesh
-                // at the seat's exit point and released at once.
-                if (vehicle.DeepInWater)
+                // at the seat's exit point and released at once. With no seat taken it stayed out.
+                if (vehicle.DeepInWater && enterVehiclePlace != null)
                 {
                     petEntity.navigateAgent.OnNavMesh(enterVehiclePlace.ExitPosition.position);
                     petEntity.animatorController.enabled = true;

@@ -126,6 +126,7 @@ public class RideTests
         s.Step(300);
         Assert.False(pet.hitEntity.IsAggression);
         Assert.True(Flat(pet.transform.position, s.Seat.EnterPosition.position) > 2);
+        s.Vehicle.DeepInWater = true;
         s.Player.GetInOutVehicle(s.Vehicle, false);
         s.Seat.Guest = null;
         s.Player.GetInOutVehicle(s.Vehicle, true);
@@ -134,6 +135,28 @@ public class RideTests
         Assert.Null(pet.transform.parent);
         Assert.Null(pet.GetComponent<PetHostedObject>().DesiredPlace);
         Assert.Same(other, s.Seat.Guest);
+    }
+
+    // The owner out before the pet is seated, on land or in deep water: the walk stops (even unseen after 5 s) and the pet follows.
+    [Fact]
+    public void OwnerOutStopsTheWalkToTheSeat()
+    {
+        var s = Fresh.Scene();
+        PetEntity pet = Tamed(s);
+        s.Camera.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
+        foreach (bool deep in new[] { false, true })
+        {
+            s.Player.GetInOutVehicle(s.Vehicle, true);
+            s.Step(20);
+            s.Vehicle.DeepInWater = deep;
+            s.Player.GetInOutVehicle(s.Vehicle, false);
+            s.Step(300);
+            System.Console.WriteLine("DBG " + deep + " " + pet.transform.parent + " " + pet.transform.position + " " + pet.navigateAgent.HasReachedDestination);
+            s.Step(1000);
+            System.Console.WriteLine("DBG " + deep + " " + pet.transform.parent + " " + pet.transform.position);
+            Assert.True(pet.transform.parent == null && s.Seat.Guest == null);
+            Assert.True(Flat(pet.transform.position, s.Player.transform.position) < 2);
+        }
     }
 
     // Disabled during the walk to the seat and enabled again, the pet carries on into the seat.
