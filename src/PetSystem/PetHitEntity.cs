@@ -250,6 +250,17 @@ namespace PetSystem
                 DamageDealerSupporter.UnsubscribeToAttack(_owner, OwnerAttack);
             }
         }
+
+        /// <summary>
+        /// A target kept while disabled keeps its death handler; a destroyed pet lets it go.
+        /// </summary>
+        protected virtual void OnDestroy()
+        {
+            if (_aggresionTarget != null)
+            {
+                _aggresionTarget.DiedEvent -= DeadAggresionTarget;
+            }
+        }
         #endregion
 
         private void TakeDamage(float damage, Game.Character.CharacterController.HitEntity damager)
