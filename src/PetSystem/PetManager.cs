@@ -347,7 +347,7 @@ namespace PetSystem
 				Debug.LogWarning ("Save Pet " + CurrentPet.Stats.Prefab.name);
 				
 				PlayerPrefs.SetString (saveKey, CurrentPet.Stats.Prefab.name);
-				// Flushes the id to disk so the tamed pet survives a restart.
+				// Flushes the name to disk so the tamed pet survives a restart.
 				PlayerPrefs.Save ();
 			}
 			else if (PlayerPrefs.HasKey (saveKey))
