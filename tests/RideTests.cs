@@ -151,9 +151,6 @@ public class RideTests
             s.Vehicle.DeepInWater = deep;
             s.Player.GetInOutVehicle(s.Vehicle, false);
             s.Step(300);
-            System.Console.WriteLine("DBG " + deep + " " + pet.transform.parent + " " + pet.transform.position + " " + pet.navigateAgent.HasReachedDestination);
-            s.Step(1000);
-            System.Console.WriteLine("DBG " + deep + " " + pet.transform.parent + " " + pet.transform.position);
             Assert.True(pet.transform.parent == null && s.Seat.Guest == null);
             Assert.True(Flat(pet.transform.position, s.Player.transform.position) < 2);
         }
