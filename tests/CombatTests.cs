@@ -28,7 +28,7 @@ public class CombatTests
         return Vector3.Distance(a, b);
     }
 
-    [Fact] // Job 4: runs when far, walks near, stops at the owner's edge; far and unseen (not before) it drops its target and warps.
+    [Fact] // Runs when far, walks near, stops at the owner's edge; far and unseen (not before) it drops its target and warps.
     public void FollowsAndWarpsUnseen()
     {
         var s = Fresh.Scene();
@@ -59,7 +59,7 @@ public class CombatTests
         Assert.True(d > 19 && d < 21, "at " + d);
     }
 
-    [Fact] // Job 5: the nearest enemy hurting the owner is taken, hit after attack time / speed, the next on its death; a lost target breaks the swing.
+    [Fact] // The nearest enemy hurting the owner is taken, hit after attack time / speed, the next on its death; a lost target breaks the swing.
     public void DefendsOwner()
     {
         var s = Fresh.Scene();
@@ -91,7 +91,7 @@ public class CombatTests
         Assert.False(Anim(pet).GetBool("Attack"));
     }
 
-    [Fact] // Job 7: a hard hit hurts and ragdolls the pet; limb damage reaches it; it gets up after the wake-up time where the model lies, with the pose back, also after an early ReturnModel; a failed knockdown leaves it up.
+    [Fact] // A hard hit hurts and ragdolls the pet; limb damage reaches it; it gets up after the wake-up time where the model lies, with the pose back, also after an early ReturnModel; a failed knockdown leaves it up.
     public void KnockdownAndGetUp()
     {
         var s = Fresh.Scene();

@@ -22,7 +22,7 @@ public class PetLifeTests
 
     private static void Kill(HitEntity e) => e.OnHit(DamageType.Bullet, null, 1e4f, Vector3.zero, Vector3.zero);
 
-    // Job 1: a second run spawns the pet the first saved, with upgrades; Clear forgets it.
+    // A second run spawns the pet the first saved, with upgrades; Clear forgets it.
     [Fact]
     public void SecondRunRestoresSavedPet()
     {
@@ -63,7 +63,7 @@ public class PetLifeTests
         Assert.Null(new PetScene().Manager.CurrentPet);
     }
 
-    // Job 2: taming makes the pet the player's saved pet, with player stats and skins.
+    // Taming makes the pet the player's saved pet, with player stats and skins.
     [Fact]
     public void TamingGivesThePetToThePlayer()
     {
@@ -92,7 +92,7 @@ public class PetLifeTests
         Assert.Equal(-40, pet.transform.position.z);
     }
 
-    // Job 3: each of the seven stats reaches the current pet.
+    // Each of the seven stats reaches the current pet.
     [Fact]
     public void StatsReachTheCurrentPet()
     {
@@ -158,7 +158,7 @@ public class PetLifeTests
         Assert.Equal(new float[] { 82, 4, 21, 9, 10, 12, 14 }, new[] { st.HP, st.Regeneration, st.AttackDamage, st.AttackSpeed, st.BulletArmor, st.EnergyArmor, st.ExplosionArmor });
     }
 
-    // Job 6: an owned pet lies as a ragdoll and is revived after 30 s.
+    // An owned pet lies as a ragdoll and is revived after 30 s.
     [Fact]
     public void OwnedPetRevivesAfter30s()
     {
@@ -176,7 +176,7 @@ public class PetLifeTests
         Assert.True(s.StepUntil(() => pet.gameObject.activeSelf, 500));
     }
 
-    // Job 6: a dead pet comes back beside the player as soon as the player resurrects.
+    // A dead pet comes back beside the player as soon as the player resurrects.
     [Fact]
     public void PetRevivesWithThePlayer()
     {
@@ -192,7 +192,7 @@ public class PetLifeTests
         Assert.True(Vector3.Distance(pet.transform.position, s.Player.transform.position) <= 1.5f);
     }
 
-    // Job 6: an ownerless pet's ragdoll goes after 5 s once unseen, and the pet is despawned.
+    // An ownerless pet's ragdoll goes after 5 s once unseen, and the pet is despawned.
     [Fact]
     public void OwnerlessPetIsDespawnedUnseen()
     {
@@ -209,7 +209,7 @@ public class PetLifeTests
         Assert.Null(s.WildPet.GetComponent<RagdollHelper>().CurrentRagdoll);
     }
 
-    // Job 9: equipping dresses the pet and stores the item's flag; preview, clearing and editor reset.
+    // Equipping dresses the pet and stores the item's flag; preview, clearing and editor reset.
     [Fact]
     public void PetItemEquipsAndStores()
     {

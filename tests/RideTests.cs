@@ -30,7 +30,7 @@ public class RideTests
         return Vector3.Angle(f, d);
     }
 
-    // Job 8: walks to the enter point, jumps into the seat in its pose, turns to the exit, jumps out, follows and defends again.
+    // Walks to the enter point, jumps into the seat in its pose, turns to the exit, jumps out, follows and defends again.
     [Fact]
     public void PetRidesInTheSeatAndGetsOut()
     {
@@ -215,7 +215,7 @@ public class RideTests
         Assert.True(b != null && b.activeSelf);
     }
 
-    // Job 10: the context-menu method fits a capsule along the parent's longest local axis, either way, and adds a rigidbody.
+    // The context-menu method fits a capsule along the parent's longest local axis, either way, and adds a rigidbody.
     [Fact]
     public void ConnectCapsuleFitsCapsuleToChild()
     {
