@@ -222,9 +222,9 @@ namespace PetSystem
 
         protected virtual void OnDestroy()
         {
-            // The bool casts use Unity's destroyed-object check, since these components may
+            // Each check uses Unity's destroyed-object test, since these components may
             // already be destroyed during teardown.
-            if ((bool)hitEntity)
+            if (hitEntity)
             {
                 hitEntity.DiedEvent -= Dead;
                 hitEntity.OnBeginAttack -= BeginAttack;
@@ -233,8 +233,8 @@ namespace PetSystem
                 hitEntity.OnAggressive -= OnAggressive;
             }
 
-            if ((bool)animatorController) animatorController.VelocityFunction -= _getVelocity;
-            if ((bool)navigateAgent) navigateAgent.RunStateSwitch -= RunHanlder;
+            if (animatorController) animatorController.VelocityFunction -= _getVelocity;
+            if (navigateAgent) navigateAgent.RunStateSwitch -= RunHanlder;
         }
 
         #endregion
@@ -376,8 +376,7 @@ namespace PetSystem
         private bool PointVisible(Vector3 point)
         {
             Vector3 p = Camera.main.WorldToViewportPoint(point);
-            bool viz = p.z > 0 && p.x > 0 && p.x < 1 && p.y > 0 && p.y < 1;
-            return viz;
+            return p.z > 0 && p.x > 0 && p.x < 1 && p.y > 0 && p.y < 1;
         }
     }
 }
