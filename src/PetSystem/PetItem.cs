@@ -50,14 +50,13 @@ namespace PetSystem
             protected set
             {
                 _isAcivate = value;
-                int id = ID;
                 // Stored under a key built from the shop item ID, which stays the same from one run
                 // to the next, unlike the Unity instance id.
-                BaseProfile.StoreValue(value, "PetItemActivate" + id);
+                BaseProfile.StoreValue(value, "PetItemActivate" + ID);
                 _acivatePetItemID = new List<int>(BaseProfile.ResolveArray<int>("_acivatePetItemID") ?? new int[0]);
-                if (!_acivatePetItemID.Contains(id))
+                if (!_acivatePetItemID.Contains(ID))
                 {
-                    _acivatePetItemID.Add(id);
+                    _acivatePetItemID.Add(ID);
                     BaseProfile.StoreArray(_acivatePetItemID.ToArray(), "_acivatePetItemID");
                 }
             }
