@@ -165,10 +165,9 @@ public class Ragdoll : MonoBehaviour
         // Collected once, so rigidbodies added to children later are never toggled.
         rigidbodies = GetComponentsInChildren<Rigidbody>();
         damageRecievers.Clear();
-        BodyPartDamageReciever damageReciever = null;
         foreach (var body in rigidbodies)
         {
-            damageReciever = body.GetComponent<BodyPartDamageReciever>();
+            BodyPartDamageReciever damageReciever = body.GetComponent<BodyPartDamageReciever>();
             if (damageReciever == null)
             {
                 // Every rigidbody gets a damage receiver so SetHitEntity can reroute hits from any

@@ -16,8 +16,7 @@ public class RagdollCreater : MonoBehaviour
     {
         if (parrent != null && child != null)
         {
-            CapsuleCollider cc = null;
-            cc = parrent.GetComponent<CapsuleCollider>();
+            CapsuleCollider cc = parrent.GetComponent<CapsuleCollider>();
             if (cc == null)
             {
                 cc = parrent.gameObject.AddComponent<CapsuleCollider>();
@@ -37,7 +36,7 @@ public class RagdollCreater : MonoBehaviour
                     cc.height = max;
                     // Radius is 20% of the length, for example a 0.5 bone gets a 0.1 radius.
                     cc.radius = cc.height*radiusCoefficient;
-                    Vector3 vec = new Vector3(0, 0, 0);
+                    Vector3 vec = Vector3.zero;
                     // Centers the capsule halfway to the child, so it spans from the parent joint
                     // to the child joint.
                     vec[i] = size[i] / 2;
@@ -46,8 +45,7 @@ public class RagdollCreater : MonoBehaviour
                 }
             }
 
-            Rigidbody rb = null;
-            rb = parrent.GetComponent<Rigidbody>();
+            Rigidbody rb = parrent.GetComponent<Rigidbody>();
             if (rb == null)
             {
                 rb = parrent.gameObject.AddComponent<Rigidbody>();

@@ -392,10 +392,9 @@ namespace PetSystem
 
                     if (attackHit.collider != null)
                     {
-                        Game.Character.CharacterController.HitEntity entity = null;
                         // Colliders often sit on children, so the attached rigidbody's object is
                         // also checked for the entity.
-                        entity = attackHit.collider.GetComponent<Game.Character.CharacterController.HitEntity>();
+                        Game.Character.CharacterController.HitEntity entity = attackHit.collider.GetComponent<Game.Character.CharacterController.HitEntity>();
 
                         if (entity != null && entity == AggresionTarget)
                         {
