@@ -237,11 +237,11 @@ public class PetHostedObject : HostedObject
                     break;
                 }
                 yield return new WaitForFixedUpdate();
-                Vector3 destination = petEntity.navigateAgent.transform.position;
-                destination.y = 0;
-                Vector3 position = place.EnterPosition.position;
-                position.y = 0;
-                distanceToEnterPosition = Vector3.Distance(destination, position);
+                Vector3 petPosition = petEntity.navigateAgent.transform.position;
+                petPosition.y = 0;
+                Vector3 enterPosition = place.EnterPosition.position;
+                enterPosition.y = 0;
+                distanceToEnterPosition = Vector3.Distance(petPosition, enterPosition);
             }
             while (distanceToEnterPosition > petEntity.navigateAgent.RadiusFollow);
             RemoveObstacle();
