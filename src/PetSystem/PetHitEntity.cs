@@ -29,9 +29,6 @@ namespace PetSystem
 
         private Rigidbody myRigidbody;
 
-        /// <summary>
-        /// Raised with the old and new target each time the target actually changes.
-        /// </summary>
         private Game.Character.CharacterController.HitEntity _owner;
         private Game.Character.CharacterController.HitEntity _aggresionTarget;
         private TargetOrderer targetOrderer;
@@ -51,6 +48,9 @@ namespace PetSystem
         private float attackAngle = 60;
 
         public delegate void AggressiveAction(Game.Character.CharacterController.HitEntity oldTarget, Game.Character.CharacterController.HitEntity newTarget);
+        /// <summary>
+        /// Raised with the old and new target each time the target actually changes.
+        /// </summary>
         public event AggressiveAction OnAggressive;
 
         public event System.Action OnBeginAttack;
